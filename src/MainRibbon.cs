@@ -248,5 +248,10 @@ namespace Zenvelia
         internal RibbonTab tabMessage;
         internal RibbonGroup gpZenvelia;
         internal RibbonGroup gpSettings;
+        internal RibbonButton btShareFiles;
+        internal RibbonButton btSharePublicFolder;
+        internal RibbonButton btSettings;
+        internal RibbonButton btShareFilesMessage;
+        internal RibbonButton btSharePublicFolderMessage;
     }
 }

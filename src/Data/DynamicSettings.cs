@@ -59,15 +59,15 @@ namespace Zenvelia.Data
             return "<html><head><meta http-equiv=Content-Type content=\"text/html; charset=us-ascii\"><meta name=Generator content=\"Microsoft Word 15 (filtered)\"><style>" +
                 " <!-- " +
                 "/* Font Definitions */ " +
-                "@font-face {font-family:\"Cambria Math\"; panose-1:2 4 5 3 5 4 6 3 2 4;} " +
-                "@font-face {font-family:Calibri; panose-1:2 15 5 2 2 2 4 3 2 4;} " +
+                "@font-face {{font-family:\"Cambria Math\"; panose-1:2 4 5 3 5 4 6 3 2 4;}} " +
+                "@font-face {{font-family:Calibri; panose-1:2 15 5 2 2 2 4 3 2 4;}} " +
                 "/* Style Definitions */ " +
-                "p.MsoNormal, li.MsoNormal, div.MsoNormal {margin:0cm; margin-bottom:.0001pt; font-size:12.0pt; font-family:\"Times New Roman\",serif;} " +
-                "a:link, span.MsoHyperlink {color:#0563C1; text-decoration:underline;} " +
-                "a:visited, span.MsoHyperlinkFollowed {color:#954F72; text-decoration:underline;} " +
-                "span.main-text {mso-style-name:main-text;} " +
-                "span.download-text {mso-style-name:download-text;} " +
-                ".MsoChpDefault {font-size:10.0pt;} @page WordSection1 {size:595.3pt 841.9pt; margin:70.85pt 70.85pt 70.85pt 70.85pt;} div.WordSection1 {page:WordSection1;} --> " +
+                "p.MsoNormal, li.MsoNormal, div.MsoNormal {{margin:0cm; margin-bottom:.0001pt; font-size:12.0pt; font-family:\"Times New Roman\",serif;}} " +
+                "a:link, span.MsoHyperlink {{color:#0563C1; text-decoration:underline;}} " +
+                "a:visited, span.MsoHyperlinkFollowed {{color:#954F72; text-decoration:underline;}} " +
+                "span.main-text {{mso-style-name:main-text;}} " +
+                "span.download-text {{mso-style-name:download-text;}} " +
+                ".MsoChpDefault {{font-size:10.0pt;}} @page WordSection1 {{size:595.3pt 841.9pt; margin:70.85pt 70.85pt 70.85pt 70.85pt;}} div.WordSection1 {{page:WordSection1;}} --> " +
                 "</style> " +
                 "</head> " +
                 "<body lang=NL link=\"#0563C1\" vlink=\"#954F72\"> " +
@@ -112,15 +112,15 @@ namespace Zenvelia.Data
             return "<html><head><meta http-equiv=Content-Type content=\"text / html; charset = us - ascii\"><meta name=Generator content=\"Microsoft Word 15 (filtered)\"><style>" +
                 " <!-- " +
                 "/* Font Definitions */ " +
-                "@font-face {font-family:\"Cambria Math\"; panose-1:2 4 5 3 5 4 6 3 2 4;} " +
-                "@font-face {font-family:Calibri; panose-1:2 15 5 2 2 2 4 3 2 4;} " +
+                "@font-face {{font-family:\"Cambria Math\"; panose-1:2 4 5 3 5 4 6 3 2 4;}} " +
+                "@font-face {{font-family:Calibri; panose-1:2 15 5 2 2 2 4 3 2 4;}} " +
                 "/* Style Definitions */ " +
-                "p.MsoNormal, li.MsoNormal, div.MsoNormal {margin:0cm; margin-bottom:.0001pt; font-size:12.0pt; font-family:\"Times New Roman\",serif;} " +
-                "a:link, span.MsoHyperlink {color:#0563C1; text-decoration:underline;} " +
-                "a:visited, span.MsoHyperlinkFollowed {color:#954F72; text-decoration:underline;} " +
-                "span.main-text {mso-style-name:main-text;} " +
-                "span.download-text {mso-style-name:download-text;} " +
-                ".MsoChpDefault {font-size:10.0pt;} @page WordSection1 {size:595.3pt 841.9pt; margin:70.85pt 70.85pt 70.85pt 70.85pt;} div.WordSection1 {page:WordSection1;} --> " +
+                "p.MsoNormal, li.MsoNormal, div.MsoNormal {{margin:0cm; margin-bottom:.0001pt; font-size:12.0pt; font-family:\"Times New Roman\",serif;}} " +
+                "a:link, span.MsoHyperlink {{color:#0563C1; text-decoration:underline;}} " +
+                "a:visited, span.MsoHyperlinkFollowed {{color:#954F72; text-decoration:underline;}} " +
+                "span.main-text {{mso-style-name:main-text;}} " +
+                "span.download-text {{mso-style-name:download-text;}} " +
+                ".MsoChpDefault {{font-size:10.0pt;}} @page WordSection1 {{size:595.3pt 841.9pt; margin:70.85pt 70.85pt 70.85pt 70.85pt;}} div.WordSection1 {{page:WordSection1;}} --> " +
                 "</style> " +
                 "</head> " +
                 "<body lang=NL link=\"#0563C1\" vlink=\"#954F72\"> " +

@@ -13,13 +13,13 @@ namespace Zenvelia.Data
     /// </summary>
     public static class Language
     {
-        public static object Translations;
+        public static dynamic Translations;
 
         public static List<string[]> AvailableLanguages;
 
         /// <summary>
         /// Matches only the part before the first hyphen, so "de-AT" and "de-DE" both load the "de"
-        /// file; falls back to the first path containing "en", and throws if none exists.
+        /// file; falls back to the English file, and throws if none exists.
         /// </summary>
         public static bool GetLanguage(string language)
         {
@@ -31,7 +31,7 @@ namespace Zenvelia.Data
             language = language.Split('-')[0];
             var index = languages.Any(x => x.Contains("Translations/" + language))
                 ? languages.First(x => x.Contains("Translations/" + language))
-                : languages.First(x => x.Contains("en"));
+                : languages.First(x => x.Contains("Translations/en"));
 
             var obj = JsonConvert.DeserializeObject<LanguageObject>(File.ReadAllText(index));
             // Translations becomes an ExpandoObject so keys can be read as dynamic members.

@@ -79,7 +79,7 @@ namespace Zenvelia.Data
             expdatetype = expdate.ToString("yyyyMMdd");
 
 
-            if (ntype == NextType.UploadFiles)
+            if (ntype == NextType.ShareFiles)
             {
                 folder = "/Outlook/Upload-Files/";
             }
@@ -103,8 +103,8 @@ namespace Zenvelia.Data
             // The share path handed to the API must match the folder just created, ending in the
             // name without a trailing slash.
             ZenveliaApi OCapi = new ZenveliaApi(_zenveliaUrl, _username, _password, sharepassword, string.Format("{0}{1}", folder, name), expdatetype);
-            // Upload folders get an upload share; every other NextType gets a public share.
-            string response = OCapi.ExecuteApi((ntype == NextType.UploadFiles) ? ApiRequest.Type.CreateUploadShare : ApiRequest.Type.CreatePublicShare);
+            // Uploaded files get a plain public link; the public folder gets an upload share.
+            string response = OCapi.ExecuteApi((ntype == NextType.ShareFiles) ? ApiRequest.Type.FileSharing : ApiRequest.Type.PublicUpload);
 
             try
             {

@@ -45,11 +45,11 @@ namespace Zenvelia.Forms
 			pgBar.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom(DynamicSettings.Settings.BackgroundColor);
 			btFiles.Background = (SolidColorBrush)new BrushConverter().ConvertFrom(DynamicSettings.Settings.BackgroundColor);
 			btFiles.Foreground = (SolidColorBrush)new BrushConverter().ConvertFrom(DynamicSettings.Settings.TextColor);
-			lblExplanation.Text = Zenvelia.Language.Translations.lblExplFU;
-			btFiles.Content = Zenvelia.Language.Translations.btFiles;
-			btPassword.Content = Zenvelia.Language.Translations.btPassword;
-			btExpire.Content = Zenvelia.Language.Translations.btExpire;
-			btUpload.Content = Zenvelia.Language.Translations.btUploadFU;
+			lblExplanation.Text = Zenvelia.Data.Language.Translations.lblExplFU;
+			btFiles.Content = Zenvelia.Data.Language.Translations.btFiles;
+			btPassword.Content = Zenvelia.Data.Language.Translations.btPassword;
+			btExpire.Content = Zenvelia.Data.Language.Translations.btExpire;
+			btUpload.Content = Zenvelia.Data.Language.Translations.btUploadFU;
 
 			if(_no.Files != null && _no.Files.Count() != 0)
 			{
@@ -193,7 +193,7 @@ namespace Zenvelia.Forms
 
 		private void startUpload()
 		{
-			tbBar.Text = Zenvelia.Language.Translations.btSetup;
+			tbBar.Text = Zenvelia.Data.Language.Translations.btSetup;
 			Logger.TraceLine("Uploading...");
 			pgBar.Value = 0.1;
 
@@ -245,7 +245,7 @@ namespace Zenvelia.Forms
 
 			// If the dialog is dismissed, FileNames is empty and nothing is added.
 			_no.Files.AddRange(openFileDialog.FileNames);
-			tbBar.Text = Zenvelia.Language.Translations.btSetup;
+			tbBar.Text = Zenvelia.Data.Language.Translations.btSetup;
 			GenerateFileGrid(false);
 		}
 		#endregion
@@ -259,11 +259,11 @@ namespace Zenvelia.Forms
 			{
 				if(e.Result == 0)
 				{
-					tbBar.Text = Zenvelia.Language.Translations.btSetup;
+					tbBar.Text = Zenvelia.Data.Language.Translations.btSetup;
 				}
 				else
 				{
-					tbBar.Text = string.Format("{0} {1}", Zenvelia.Language.Translations.UploadingFiles, e.Result.ToString() + "%");
+					tbBar.Text = string.Format("{0} {1}", Zenvelia.Data.Language.Translations.UploadingFiles, e.Result.ToString() + "%");
 				}
 				
 				// The bar stays indeterminate until the first positive percentage arrives.
@@ -414,7 +414,7 @@ namespace Zenvelia.Forms
 			// Passing true rebuilds the rows without showing the upload button again, and it
 			// resets the bar to 0.
 			GenerateFileGrid(true);
-			tbBar.Text = Zenvelia.Language.Translations.UploadingFilesCancel;
+			tbBar.Text = Zenvelia.Data.Language.Translations.UploadingFilesCancel;
 		}
 		#endregion
 

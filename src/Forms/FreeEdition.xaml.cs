@@ -22,6 +22,9 @@ namespace Zenvelia.Forms
             tb1.Foreground = (System.Windows.Media.SolidColorBrush)new System.Windows.Media.BrushConverter().ConvertFrom(DynamicSettings.Settings.ButtonTextColor);
             button1.Foreground = (System.Windows.Media.SolidColorBrush)new System.Windows.Media.BrushConverter().ConvertFrom(DynamicSettings.Settings.ButtonTextColor);
             button1.Background = (System.Windows.Media.SolidColorBrush)new System.Windows.Media.BrushConverter().ConvertFrom(DynamicSettings.Settings.ButtonColor);
+            tb.Content = Data.Language.Translations.lblFreeEdition;
+            tb1.Text = Data.Language.Translations.txtFreeEdition;
+            button1.Content = Data.Language.Translations.btFreeEditionQuote;
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)

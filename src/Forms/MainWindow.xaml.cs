@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Zenvelia.UserControls;
 using Zenvelia.Data;
 using Zenvelia.Data.Logging;
 
@@ -123,8 +122,8 @@ namespace Zenvelia.Forms
                 if (progress != 0 && progress < 99)
                 {
                     if (MessageBox.Show(
-                            messageBoxText: Zenvelia.Language.Translations.mainFileUploadCancelTxt + " - " + progress.ToString(),
-                            caption: Zenvelia.Language.Translations.mainFileUploadCancelTit, button: MessageBoxButton.YesNo,
+                            messageBoxText: Zenvelia.Data.Language.Translations.mainFileUploadCancelTxt + " - " + progress.ToString(),
+                            caption: Zenvelia.Data.Language.Translations.mainFileUploadCancelTit, button: MessageBoxButton.YesNo,
                             icon: MessageBoxImage.Exclamation) == MessageBoxResult.No)
                     {
                         // Cancel

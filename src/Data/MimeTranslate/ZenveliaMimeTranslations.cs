@@ -15,8 +15,8 @@ namespace Zenvelia.Data.MimeTranslate
 	application/font-sfnt image
 	application/font-woff image
 	application/illustrator image
-	application/javascript text/code
-	application/json text/code
+	application/javascript text-code
+	application/json text-code
 	application/msaccess file
 	application/msexcel x-office-spreadsheet
 	application/msonenote x-office-document
@@ -43,7 +43,7 @@ namespace Zenvelia.Data.MimeTranslate
 	application/vnd.oasis.opendocument.presentation x-office-presentation
 	application/vnd.oasis.opendocument.presentation-template x-office-presentation
 	application/vnd.oasis.opendocument.spreadsheet x-office-spreadsheet
-	application/vnd.oasis.opendocument.spreadsheet-template: x-office-spreadsheet
+	application/vnd.oasis.opendocument.spreadsheet-template x-office-spreadsheet
 	application/vnd.oasis.opendocument.text x-office-document
 	application/vnd.oasis.opendocument.text-master x-office-document
 	application/vnd.oasis.opendocument.text-template x-office-document
@@ -87,7 +87,7 @@ namespace Zenvelia.Data.MimeTranslate
 	text/csv x-office-spreadsheet
 	text/html text-code
 	text/x-c text-code
-	text/x-c++src: text-code
+	text/x-c++src text-code
 	text/x-h text-code
 	text/x-java-source text-code
 	text/x-python text-code
