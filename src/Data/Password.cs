@@ -134,7 +134,7 @@ namespace Zenvelia.Data
                     numeric = manual.Any(char.IsDigit);
 
                 if (reqCase && !caseLetters)
-                    caseLetters = manual.Any(char.IsLetter);
+                    caseLetters = manual.Any(char.IsUpper) && manual.Any(char.IsLower);
 
                 if (reqSpecialChars && !special)
                     special = manual.Any(char.IsSymbol) || manual.Any(char.IsSeparator) || manual.Any(char.IsPunctuation); ;

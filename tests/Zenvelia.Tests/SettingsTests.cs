@@ -1,0 +1,80 @@
+using Microsoft.Win32;
+using Xunit;
+using Zenvelia.Data;
+
+namespace Zenvelia.Tests
+{
+    public class SettingsTests : RegistryTest
+    {
+        [Fact]
+        public void FirstStartWritesEveryTemplateKeyWithItsType()
+        {
+            DynamicSettings.GetSettings();
+
+            using (var key = Registry.CurrentUser.OpenSubKey(SubKey))
+            {
+                Assert.Equal(23, key.ValueCount);
+                Assert.Equal(RegistryValueKind.String, key.GetValueKind("Url"));
+                Assert.Equal(RegistryValueKind.DWord, key.GetValueKind("SetupState"));
+                Assert.Equal("False", key.GetValue("DebugMode"));
+            }
+            Assert.Equal("https://cloud.zenvelia.com", DynamicSettings.Settings.Url);
+            Assert.Equal((int)Method.SaveOnly, DynamicSettings.Settings.SetupState);
+            Assert.False(DynamicSettings.Settings.DebugMode);
+            Assert.Equal("#0082c9", DynamicSettings.Settings.BackgroundColor);
+        }
+
+        [Fact]
+        public void RegistryWithAKeyMissingIsRebuiltKeepingUrlAndUsername()
+        {
+            DynamicSettings.GetSettings();
+            DynamicSettings.Settings.Url = "https://files.example.org";
+            DynamicSettings.Settings.Username = "alice";
+            DynamicSettings.Settings.SetupState = (int)Method.Upload;
+            DynamicSettings.SaveProperties();
+            using (var key = Registry.CurrentUser.OpenSubKey(SubKey, true))
+            {
+                key.DeleteValue("DebugMode");
+            }
+
+            DynamicSettings.GetSettings();
+
+            Assert.Equal(23, new UserRegistry().ItemCount());
+            Assert.Equal("https://files.example.org", DynamicSettings.Settings.Url);
+            Assert.Equal("alice", DynamicSettings.Settings.Username);
+            Assert.False(DynamicSettings.Settings.DebugMode);
+            Assert.Equal((int)Method.SaveOnly, DynamicSettings.Settings.SetupState);
+        }
+
+        [Fact]
+        public void SavedPasswordIsStoredEncryptedAndReadBack()
+        {
+            DynamicSettings.GetSettings();
+            DynamicSettings.Settings.Username = "alice";
+            DynamicSettings.Settings.Password = "s3cret!";
+            DynamicSettings.SaveProperties();
+
+            string stored = (string)new UserRegistry().Read("Password");
+            Assert.NotEqual("s3cret!", stored);
+            Assert.NotEqual("default", stored);
+
+            DynamicSettings.Settings = null;
+            DynamicSettings.GetSettings();
+            Assert.Equal("s3cret!", DynamicSettings.Settings.Password);
+        }
+
+        [Fact]
+        public void PasswordSavedUnderAnotherUsernameLoadsEmpty()
+        {
+            DynamicSettings.GetSettings();
+            DynamicSettings.Settings.Username = "alice";
+            DynamicSettings.Settings.Password = "s3cret!";
+            DynamicSettings.SaveProperties();
+
+            new UserRegistry().Write("Username", "bob");
+            DynamicSettings.GetSettings();
+
+            Assert.Equal("", DynamicSettings.Settings.Password);
+        }
+    }
+}
