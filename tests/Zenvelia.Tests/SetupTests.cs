@@ -16,7 +16,8 @@ namespace Zenvelia.Tests
         {
             StartServer(o => { o.MinLength = 10; o.EnforceNumericCharacters = false; o.EnforceSpecialCharacters = true; o.EnforcePassword = true; });
 
-            Assert.True(new ZenveliaApiResult(Url, User, UserPassword).GetConfiguration().Result);
+            // As Setup's Connect does with the address the user typed.
+            Assert.True(new ZenveliaApiResult(ValidateUrl.Format(Url + "/"), User, UserPassword).GetConfiguration().Result);
 
             DynamicSettings.Settings = null;
             DynamicSettings.GetSettings();

@@ -24,11 +24,13 @@ namespace Zenvelia.Tests
         {
             var server = StartServer();
 
-            string url = SetUp().CreateShare("first", "Pass1234", NextType.ShareFolder).Result;
+            // As ViewExtend names the share.
+            string name = UniqueFileName.Create();
+            string url = SetUp().CreateShare(name, "Pass1234", NextType.ShareFolder).Result;
 
             var share = Assert.Single(server.Shares);
             Assert.Equal(Url + "/s/" + share.Token, url);
-            Assert.Equal("/Outlook/Public-Share/" + _today + "/first", share.Path);
+            Assert.Equal("/Outlook/Public-Share/" + _today + "/" + name, share.Path);
             Assert.True(share.PublicUpload);
             Assert.Equal("Pass1234", share.Password);
             Assert.Null(share.Expiration);
