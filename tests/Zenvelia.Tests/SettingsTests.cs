@@ -47,7 +47,7 @@ namespace Zenvelia.Tests
         }
 
         [Fact]
-        public void SavedPasswordIsStoredEncryptedAndReadBack()
+        public void SavedPasswordIsStoredEncryptedAndReadBackOnlyUnderItsUsername()
         {
             DynamicSettings.GetSettings();
             DynamicSettings.Settings.Username = "alice";
@@ -61,19 +61,10 @@ namespace Zenvelia.Tests
             DynamicSettings.Settings = null;
             DynamicSettings.GetSettings();
             Assert.Equal("s3cret!", DynamicSettings.Settings.Password);
-        }
 
-        [Fact]
-        public void PasswordSavedUnderAnotherUsernameLoadsEmpty()
-        {
-            DynamicSettings.GetSettings();
-            DynamicSettings.Settings.Username = "alice";
-            DynamicSettings.Settings.Password = "s3cret!";
-            DynamicSettings.SaveProperties();
-
+            // A password saved under another Username does not decrypt and loads as "".
             new UserRegistry().Write("Username", "bob");
             DynamicSettings.GetSettings();
-
             Assert.Equal("", DynamicSettings.Settings.Password);
         }
     }
