@@ -17,11 +17,9 @@ namespace Microsoft.Office.Interop.Outlook
         /// <summary>
         /// Opens a window on the item, as Outlook does for a new mail, and raises NewInspector.
         /// </summary>
-        public Inspector Open(object item)
+        public void Open(object item)
         {
-            var inspector = new Inspector { CurrentItem = item };
-            NewInspector?.Invoke(inspector);
-            return inspector;
+            NewInspector?.Invoke(new Inspector { CurrentItem = item });
         }
     }
 

@@ -8,7 +8,6 @@ namespace Microsoft.Office.Core
 {
     public enum RibbonControlSize
     {
-        RibbonControlSizeRegular,
         RibbonControlSizeLarge
     }
 }
@@ -17,7 +16,6 @@ namespace Microsoft.Office.Tools.Ribbon
 {
     public enum RibbonControlIdType
     {
-        Custom,
         Office
     }
 
@@ -84,7 +82,7 @@ namespace Microsoft.Office.Tools.Ribbon
         }
     }
 
-    public class RibbonBase : IDisposable
+    public class RibbonBase
     {
         public RibbonBase(RibbonFactory factory)
         {
@@ -109,11 +107,6 @@ namespace Microsoft.Office.Tools.Ribbon
         public void SuspendLayout() { }
 
         public void ResumeLayout(bool performLayout) { }
-
-        public void Dispose()
-        {
-            Dispose(true);
-        }
 
         protected virtual void Dispose(bool disposing) { }
     }
