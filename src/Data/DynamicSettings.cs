@@ -198,9 +198,13 @@ namespace Zenvelia.Data
                 string url = Settings.Url;
                 string username = Settings.Username;
                 string password = Settings.Password;
-                // The old subkey is deleted and rebuilt from the template, so every stored setting
-                // except Url and Username goes back to its default. The decrypted password read
-                // above is not written back and returns to "default".
+                // Every stored value, the encrypted password included, becomes the default it is
+                // rebuilt with; only settings the registry lacks or holds empty get the template's
+                // default.
+                foreach (var item in templateSettings.Where(x => !string.IsNullOrEmpty(Convert.ToString(userRegistry.Read(x.Key)))))
+                {
+                    item.Value[1] = Convert.ToString(userRegistry.Read(item.Key));
+                }
                 userRegistry.DeleteSubKey();
 
                 if (!string.IsNullOrEmpty(url))

@@ -85,6 +85,9 @@ namespace Zenvelia.Data
             // division from dividing by zero.
             if (segments == 0) segments = 1;
 
+            // Set when any file fails, so the batch does not report success.
+            bool failed = false;
+
             // The segment counter is never reset between files, so progress keeps climbing across
             // the batch rather than restarting per file.
             for (var i = 0; i < Files.Count; i++)
@@ -102,9 +105,8 @@ namespace Zenvelia.Data
                     
                     System.Threading.Thread.Sleep(1000);
 
-                    // The result of TransferFile is ignored here; a failed file does not stop the
-                    // batch or change the return value.
-                    TransferFile(Files[i]);
+                    // A failed file does not stop the batch, but makes the return value false.
+                    failed |= TransferFile(Files[i]);
                     
                     // Set file counter
                     await Task.Run(() =>
@@ -122,9 +124,8 @@ namespace Zenvelia.Data
                 {
                     OnFileProgress(new ProgressEventArgs(Convert.ToInt32(100)));
                 });
-                // This returns true whenever no cancel was raised, even if individual transfers
-                // logged exceptions.
-                return true;
+                // This returns true only when no cancel was raised and every file was uploaded.
+                return !failed;
             }
 
             return false;
@@ -211,6 +212,9 @@ namespace Zenvelia.Data
                         stream.Close();
                     }
                 }
+                // An error status from the server, such as a refused login, throws here and counts
+                // as a failure.
+                request.GetResponse().Close();
             }
             catch (Exception ex)
             {
@@ -220,8 +224,7 @@ namespace Zenvelia.Data
             finally
             {
                 System.Threading.Thread.Sleep(500);
-                // Abort runs in every case, so the response is never read and server errors after
-                // the body are not seen here.
+                // Abort runs in every case; after a read response it has nothing left to stop.
                 request.Abort();
             }
 

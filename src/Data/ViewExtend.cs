@@ -90,7 +90,9 @@ namespace Zenvelia.Data
                         _ft.FileProgress += FileTransferProgress;
                         _ft.FileDoneProgress += FileDone;
 
-                        await Task.Run(() => _ft.Start());
+                        bool uploaded = await Task.Run(() => _ft.Start());
+                        // A failed upload puts no link into the mail.
+                        if (!uploaded && !FileUpload.IsCanceled) { return false; }
 
                         // The link is inserted into the mail even when the upload was canceled;
                         // the return value only reports the cancellation.

@@ -25,11 +25,12 @@ namespace Zenvelia.Tests
         }
 
         [Fact]
-        public void RegistryWithAKeyMissingIsRebuiltKeepingUrlAndUsername()
+        public void RegistryWithAKeyMissingIsRebuiltKeepingTheStoredSettings()
         {
             DynamicSettings.GetSettings();
             DynamicSettings.Settings.Url = "https://files.example.org";
             DynamicSettings.Settings.Username = "alice";
+            DynamicSettings.Settings.Password = "s3cret!";
             DynamicSettings.Settings.SetupState = (int)Method.Upload;
             DynamicSettings.SaveProperties();
             using (var key = Registry.CurrentUser.OpenSubKey(SubKey, true))
@@ -42,8 +43,25 @@ namespace Zenvelia.Tests
             Assert.Equal(23, new UserRegistry().ItemCount());
             Assert.Equal("https://files.example.org", DynamicSettings.Settings.Url);
             Assert.Equal("alice", DynamicSettings.Settings.Username);
+            Assert.Equal("s3cret!", DynamicSettings.Settings.Password);
+            Assert.Equal((int)Method.Upload, DynamicSettings.Settings.SetupState);
             Assert.False(DynamicSettings.Settings.DebugMode);
-            Assert.Equal((int)Method.SaveOnly, DynamicSettings.Settings.SetupState);
+        }
+
+        [Fact]
+        public void MailTemplatesTakeTheLinkPasswordAndExpiry()
+        {
+            DynamicSettings.GetSettings();
+
+            // As OutlookMail fills them.
+            foreach (string template in new[] { DynamicSettings.Settings.UploadFilesHtml, DynamicSettings.Settings.ShareFolderHtml })
+            {
+                string mail = string.Format(template, "https://files.example.org/s/abc", "Pass1234", "31/01/2030");
+                Assert.Contains(">https://files.example.org/s/abc</a>", mail);
+                Assert.Contains("Pass1234", mail);
+                Assert.Contains("31/01/2030", mail);
+                Assert.Contains("span.main-text {mso-style-name:main-text;}", mail);
+            }
         }
 
         [Fact]
