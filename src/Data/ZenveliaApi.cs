@@ -155,41 +155,40 @@ namespace Zenvelia.Data
             request.ServicePoint.ConnectionLimit = 10;
             request.Method = method;
 
-            if (content != null && content.Count > 0)
-            {
-                request.ContentType = "application/x-www-form-urlencoded";
-
-                var postData = "";
-                for (var i = 0; i < content.Count; i++)
-                {
-                    var pair = content.ElementAt(i);
-                    // Values are percent-escaped and null becomes empty, so the body is plain
-                    // ASCII and ASCII encoding below loses nothing.
-                    var value = Uri.EscapeDataString(pair.Value ?? string.Empty);
-                    if (i == content.Count - 1)
-                    {
-                        postData = postData + pair.Key + "=" + value;
-                    }
-                    else
-                    {
-                        postData = postData + pair.Key + "=" + value + "&";
-                    }
-                }
-
-                Logger.TraceLine("Content: " + contentString);
-
-                byte[] data = Encoding.ASCII.GetBytes(postData);
-                request.ContentLength = data.Length;
-
-                // The body is written outside the try, so a connection failure here throws to the
-                // caller instead of returning null.
-                Stream requestStream = request.GetRequestStream();
-                requestStream.Write(data, 0, data.Length);
-                requestStream.Close();
-            }
-
             try
             {
+                if (content != null && content.Count > 0)
+                {
+                    request.ContentType = "application/x-www-form-urlencoded";
+
+                    var postData = "";
+                    for (var i = 0; i < content.Count; i++)
+                    {
+                        var pair = content.ElementAt(i);
+                        // Values are percent-escaped and null becomes empty, so the body is plain
+                        // ASCII and ASCII encoding below loses nothing.
+                        var value = Uri.EscapeDataString(pair.Value ?? string.Empty);
+                        if (i == content.Count - 1)
+                        {
+                            postData = postData + pair.Key + "=" + value;
+                        }
+                        else
+                        {
+                            postData = postData + pair.Key + "=" + value + "&";
+                        }
+                    }
+
+                    Logger.TraceLine("Content: " + contentString);
+
+                    byte[] data = Encoding.ASCII.GetBytes(postData);
+                    request.ContentLength = data.Length;
+
+                    // Inside the try, so a connection failure here returns null like any other failure.
+                    Stream requestStream = request.GetRequestStream();
+                    requestStream.Write(data, 0, data.Length);
+                    requestStream.Close();
+                }
+
                 // Get the response.
                 using (var response = (HttpWebResponse)request.GetResponse())
                 {

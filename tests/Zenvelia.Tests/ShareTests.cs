@@ -58,5 +58,12 @@ namespace Zenvelia.Tests
             Assert.Equal("", SetUp().CreateShare("third", "", NextType.ShareFolder).Result);
             Assert.Empty(server.Shares);
         }
+
+        [Fact]
+        public void UnreachableServerGivesNoUrl()
+        {
+            // No server listens on Url.
+            Assert.Equal("", SetUp().CreateShare("fourth", "Pass1234", NextType.ShareFiles).Result);
+        }
     }
 }
