@@ -146,9 +146,9 @@ namespace Zenvelia.Data
             int connectionLimit = ServicePointManager.DefaultConnectionLimit;
 
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-            // The target URL is the base URL plus the bare file name, so two files with the same
+            // The target URL is the base URL plus the escaped file name, so two files with the same
             // name in different folders go to the same remote path.
-            var request = (HttpWebRequest)WebRequest.Create(string.Format("{0}/{1}", Url, filename));
+            var request = (HttpWebRequest)WebRequest.Create(string.Format("{0}/{1}", Url, Uri.EscapeDataString(filename)));
             Logger.TraceLine(string.Format("File PUT: {0}/{1}", Url, filename));
 
             // Basic credentials are sent on every request; ISO-8859-1 means characters outside
@@ -188,8 +188,8 @@ namespace Zenvelia.Data
                         // used to count the total.
                         while ((bytesRead = (fileStream.Read(tempBuffer, 0, tempBuffer.Length))) > 0)
                         {
-                            // After cancel the loop keeps reading the file but writes nothing, so
-                            // the request body ends early.
+                            // After cancel the loop keeps reading the file but writes nothing, and
+                            // the request is aborted below, so the server keeps its old file.
                             if (FileUpload.IsCanceled == false)
                             {
                                 stream.Write(tempBuffer, 0, bytesRead);
@@ -203,12 +203,11 @@ namespace Zenvelia.Data
                                 // Capped at 99 because the final 100 is raised only by Start after
                                 // all files finish.
                                 if (progress > 99) progress = 99;
-                                if (progress % 1 == 0) Task.Run(() =>
-                                {
-                                    OnFileProgress(new ProgressEventArgs(Convert.ToInt32(progress)));
-                                });
+                                // Raised in order on this thread, so a late 99 cannot follow the 100.
+                                if (progress % 1 == 0) OnFileProgress(new ProgressEventArgs(Convert.ToInt32(progress)));
                             }
                         }
+                        if (FileUpload.IsCanceled) request.Abort();
                         stream.Close();
                     }
                 }

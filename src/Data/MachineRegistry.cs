@@ -68,6 +68,10 @@ namespace Zenvelia.Data
                     // alike.
                     return null;
                 }
+                finally
+                {
+                    sk1.Close();
+                }
             }
         }
     }

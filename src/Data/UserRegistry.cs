@@ -48,11 +48,12 @@ namespace Zenvelia.Data
                 // I have to use CreateSubKey 
                 // (create or open it if already exits), 
                 // 'cause OpenSubKey open a subKey as read-only
-                RegistryKey sk1 = rk.CreateSubKey(subKey);
-                // Save the value
-                sk1.SetValue(KeyName, Value);
+                using (RegistryKey sk1 = rk.CreateSubKey(subKey))
+                {
+                    // Save the value
+                    sk1.SetValue(KeyName, Value);
+                }
 
-                // The opened key handle is not disposed here; it stays open until collected.
                 return true;
             }
             catch (Exception e)
@@ -124,6 +125,10 @@ namespace Zenvelia.Data
                     // null means absent or unreadable.
                     return null;
                 }
+                finally
+                {
+                    sk1.Close();
+                }
             }
         }
 
@@ -136,10 +141,11 @@ namespace Zenvelia.Data
             {
                 // Setting
                 RegistryKey rk = baseRegistryKey;
-                RegistryKey sk1 = rk.OpenSubKey(subKey);
-
-                // If the RegistrySubKey doesn't exist -> (null)
-                return sk1?.ValueCount ?? 0;
+                using (RegistryKey sk1 = rk.OpenSubKey(subKey))
+                {
+                    // If the RegistrySubKey doesn't exist -> (null)
+                    return sk1?.ValueCount ?? 0;
+                }
             }
             catch (Exception ex)
             {

@@ -88,7 +88,7 @@ namespace Zenvelia.Forms
 			{
 				RowDefinition trow = new RowDefinition();
 				trow.Height = new GridLength(28, GridUnitType.Auto);
-				FileGrid.Height = (28 * j);
+				FileGrid.Height = (28 * (j + 1));
 				FileGrid.RowDefinitions.Add(trow);
 				
 				string mime = Mime.Lookup(_no.Files[j]);
@@ -326,10 +326,13 @@ namespace Zenvelia.Forms
 					// After a cancel, the next FileDone event closes the window instead of marking
 					// a file.
 					Logger.TraceLine($"Uploading FileDone Event Close Window... (upload canceled)");
-					Window.GetWindow(this).Close();
+					this.Dispatcher.Invoke(() => Window.GetWindow(this).Close());
 				}
 			}
-			catch { }
+			catch (Exception ex)
+			{
+				Logger.TraceLine(ex.ToString());
+			}
 		}
 		#endregion
 

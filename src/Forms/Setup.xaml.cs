@@ -60,6 +60,7 @@ namespace Zenvelia.Forms
                     }
                     else
                     {
+                        pgBar.Visibility = Visibility.Collapsed;
                         MessageBox.Show(Data.Language.Translations.setupIncorrect);
                     }
                 }

@@ -75,7 +75,7 @@ namespace ZenveliaServer
 
                 // Repeated slashes count as one: the add-in builds paths such as
                 // ".../Outlook/Public-Share//20240115".
-                string path = Regex.Replace(Uri.UnescapeDataString(request.Url.AbsolutePath), "/+", "/");
+                string path = Regex.Replace(Uri.UnescapeDataString(request.RawUrl.Split('?')[0]), "/+", "/");
                 if (path.StartsWith("/" + WebDavRoot + "/") || path == "/" + WebDavRoot)
                 {
                     WebDav(request, response, path.Substring(WebDavRoot.Length + 1));
