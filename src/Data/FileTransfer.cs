@@ -100,7 +100,7 @@ namespace Zenvelia.Data
                     {
                         // The handler runs on a pool thread, so subscribers that touch UI controls
                         // must marshal back themselves.
-                        OnFileDone(new CurrentFileEventArgs(Convert.ToInt32(i), true));
+                        OnFileDone(new CurrentFileEventArgs(i, true));
                     });
                     
                     System.Threading.Thread.Sleep(1000);
@@ -111,7 +111,7 @@ namespace Zenvelia.Data
                     // Set file counter
                     await Task.Run(() =>
                     {
-                        OnFileDone(new CurrentFileEventArgs(Convert.ToInt32(i), true));
+                        OnFileDone(new CurrentFileEventArgs(i, true));
                     });
                 }
             }
@@ -122,7 +122,7 @@ namespace Zenvelia.Data
             {
                 Task.Run(() =>
                 {
-                    OnFileProgress(new ProgressEventArgs(Convert.ToInt32(100)));
+                    OnFileProgress(new ProgressEventArgs(100));
                 });
                 // This returns true only when no cancel was raised and every file was uploaded.
                 return !failed;
@@ -138,8 +138,7 @@ namespace Zenvelia.Data
         /// <returns><c>true</c> if the transfer failed, <c>false</c> otherwise.</returns>
         private bool TransferFile(string filePath)
         {
-            // Returns true when an exception occurred, false otherwise; the name of the local flag
-            // does not match that meaning.
+            // Returns true when an exception occurred, false otherwise.
             Logger.TraceLine("File - Transferring: " + filePath);
             var filename = Path.GetFileName(filePath);
 
@@ -173,7 +172,7 @@ namespace Zenvelia.Data
             // Chunked transfer encoding lets the body stream without a known Content-Length.
             request.SendChunked = true;
             FileInfo oFile = new FileInfo(filePath);
-            bool isCanceled = false;
+            bool failed = false;
 
             try
             {
@@ -186,7 +185,7 @@ namespace Zenvelia.Data
                         if (stream == null) return false;
                         // Each pass moves at most one 16384-byte buffer, matching the segment size
                         // used to count the total.
-                        while ((bytesRead = (fileStream.Read(tempBuffer, 0, tempBuffer.Length))) > 0)
+                        while ((bytesRead = fileStream.Read(tempBuffer, 0, tempBuffer.Length)) > 0)
                         {
                             // After cancel the loop keeps reading the file but writes nothing, and
                             // the request is aborted below, so the server keeps its old file.
@@ -199,12 +198,12 @@ namespace Zenvelia.Data
 
                                 // Example: segment 30 of 120 gives 25; the multiply happens first
                                 // so integer division does not round everything to zero.
-                                int progress = Convert.ToInt32((segment * 100) / segments);
+                                int progress = (segment * 100) / segments;
                                 // Capped at 99 because the final 100 is raised only by Start after
                                 // all files finish.
                                 if (progress > 99) progress = 99;
                                 // Raised in order on this thread, so a late 99 cannot follow the 100.
-                                if (progress % 1 == 0) OnFileProgress(new ProgressEventArgs(Convert.ToInt32(progress)));
+                                OnFileProgress(new ProgressEventArgs(progress));
                             }
                         }
                         if (FileUpload.IsCanceled) request.Abort();
@@ -218,7 +217,7 @@ namespace Zenvelia.Data
             catch (Exception ex)
             {
                 Logger.TraceLine((ex.InnerException ?? ex).ToString());
-                isCanceled = true;
+                failed = true;
             }
             finally
             {
@@ -227,7 +226,7 @@ namespace Zenvelia.Data
                 request.Abort();
             }
 
-            return isCanceled;
+            return failed;
         }
 
 
