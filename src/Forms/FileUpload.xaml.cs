@@ -173,14 +173,14 @@ namespace Zenvelia.Forms
 				return;
 			}
 
-			// A SetupState of 1 runs the setup dialog first. The upload starts only if setup
-			// leaves the state at 0.
-			if(DynamicSettings.Settings.SetupState == 1)
+			// A SetupState of SaveOnly runs the setup dialog first. The upload starts only if setup
+			// leaves the state at Upload.
+			if(DynamicSettings.Settings.SetupState == (int)Method.SaveOnly)
 			{
 				MainWindow _mwin = new MainWindow("Setup", null);
 				_mwin.ShowDialog();
 
-				if(DynamicSettings.Settings.SetupState == 0)
+				if(DynamicSettings.Settings.SetupState == (int)Method.Upload)
 				{
 					startUpload();
 				}

@@ -31,14 +31,14 @@ namespace Zenvelia.Forms
 
         private async void btUpload_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            // SetupState 1 means first-time setup is still pending; sharing starts only if the
-            // setup dialog leaves the state at 0, so cancelling setup leaves the dialog open.
-            if (DynamicSettings.Settings.SetupState == 1)
+            // SetupState SaveOnly means first-time setup is still pending; sharing starts only if
+            // the setup dialog leaves the state at Upload, so cancelling setup leaves the dialog open.
+            if (DynamicSettings.Settings.SetupState == (int)Method.SaveOnly)
             {
                 MainWindow mainWindow = new MainWindow("Setup", null);
                 mainWindow.ShowDialog();
 
-                if (DynamicSettings.Settings.SetupState == 0)
+                if (DynamicSettings.Settings.SetupState == (int)Method.Upload)
                     StartUploading();
             }
             else { StartUploading(); }
