@@ -53,10 +53,10 @@ namespace Zenvelia
         private void TestConnection()
         {
             // Get Configuration
-            Data.ZenveliaApiResult napir = new Data.ZenveliaApiResult(Data.DynamicSettings.Settings.Url, Data.DynamicSettings.Settings.Username, Data.DynamicSettings.Settings.Password);
+            Data.ZenveliaApiResult apiResult = new Data.ZenveliaApiResult(Data.DynamicSettings.Settings.Url, Data.DynamicSettings.Settings.Username, Data.DynamicSettings.Settings.Password);
             // This is fire-and-forget: the click handler does not wait for the result, and any
             // failure stays inside the task.
-            Task.Run(() => napir.GetConfiguration());
+            Task.Run(() => apiResult.GetConfiguration());
         }
 
         private void btShareFiles_Click(object sender, RibbonControlEventArgs e)

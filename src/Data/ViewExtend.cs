@@ -50,7 +50,7 @@ namespace Zenvelia.Data
             // Every branch above sets flag to true, so this block always runs.
             if (flag)
             {
-                ZenveliaApiResult napir = new ZenveliaApiResult(DynamicSettings.Settings.Url,
+                ZenveliaApiResult apiResult = new ZenveliaApiResult(DynamicSettings.Settings.Url,
                     DynamicSettings.Settings.WebDav, DynamicSettings.Settings.Username, DynamicSettings.Settings.Password);
 
                 // The same unique name is used for the share and, for file shares, as the last
@@ -59,7 +59,7 @@ namespace Zenvelia.Data
 
                 string url = await Task.Run(() =>
                 {
-                    return napir.CreateShare(uniqueName, _no.Password, _no.ExpirationDate, _type);
+                    return apiResult.CreateShare(uniqueName, _no.Password, _no.ExpirationDate, _type);
                 });
 
                 _no.ShareUrl = url;

@@ -73,10 +73,9 @@ namespace Zenvelia.Data
             string folder = "";
             // The day folder uses today's local date, so shares created on the same day collect
             // under one folder.
-            string mapName = DateTime.Now.ToString("yyyyMMdd");
-            string expdatetype = "";
+            string dateFolder = DateTime.Now.ToString("yyyyMMdd");
             // The expiry goes to the API as yyyyMMdd only; any time of day in expdate is dropped.
-            expdatetype = expdate.ToString("yyyyMMdd");
+            string expirationDate = expdate.ToString("yyyyMMdd");
 
 
             if (ntype == NextType.ShareFiles)
@@ -91,20 +90,20 @@ namespace Zenvelia.Data
             WebDav _dav = new WebDav(_zenveliaUrl, _webdav, _username, _password);
             //Directory "Outlook/Public-Share/2019..." will be created
             
-            _dav.ExecuteCreateDir(folder, mapName);
+            _dav.ExecuteCreateDir(folder, dateFolder);
             // Once the dated folder exists, the path gains it, so the share folder below lands
             // under it, e.g. "/Outlook/Public-Share/" + "20240131" gives
             // "/Outlook/Public-Share/20240131/".
-            folder = string.Format("{0}{1}/", folder, mapName);
+            folder = string.Format("{0}{1}/", folder, dateFolder);
 
             //Directory "Outlook/Public-Share/2019..../name" will be created
             _dav.ExecuteCreateDir(folder, name);
 
             // The share path handed to the API must match the folder just created, ending in the
             // name without a trailing slash.
-            ZenveliaApi OCapi = new ZenveliaApi(_zenveliaUrl, _username, _password, sharepassword, string.Format("{0}{1}", folder, name), expdatetype);
+            ZenveliaApi zenveliaApi = new ZenveliaApi(_zenveliaUrl, _username, _password, sharepassword, string.Format("{0}{1}", folder, name), expirationDate);
             // Uploaded files get a plain public link; the public folder gets an upload share.
-            string response = OCapi.ExecuteApi((ntype == NextType.ShareFiles) ? ApiRequest.Type.FileSharing : ApiRequest.Type.PublicUpload);
+            string response = zenveliaApi.ExecuteApi((ntype == NextType.ShareFiles) ? ApiRequest.Type.FileSharing : ApiRequest.Type.PublicUpload);
 
             try
             {
@@ -142,9 +141,9 @@ namespace Zenvelia.Data
         {
             string response = "";
            
-            using (ZenveliaApi _OCapi = new ZenveliaApi(_zenveliaUrl, _username, _password))
+            using (ZenveliaApi zenveliaApi = new ZenveliaApi(_zenveliaUrl, _username, _password))
             {
-                response = _OCapi.ExecuteApi(ApiRequest.Type.Capabilities);
+                response = zenveliaApi.ExecuteApi(ApiRequest.Type.Capabilities);
             }
             
             if (!string.IsNullOrEmpty(response))  

@@ -46,10 +46,10 @@ namespace Zenvelia.Forms
                     pgBar.Visibility = Visibility.Visible;
 
                     url = Data.ValidateUrl.Format(url);
-                    var napir = new Data.ZenveliaApiResult(url, username, password);
+                    var apiResult = new Data.ZenveliaApiResult(url, username, password);
                     // Runs on a pool thread so the UI thread stays free and the progress bar keeps
                     // animating during the server check.
-                    var okay = await Task.Run(() => napir.GetConfiguration());
+                    var okay = await Task.Run(() => apiResult.GetConfiguration());
 
                     if (okay == true)
                     {
