@@ -67,7 +67,6 @@ namespace Zenvelia.Forms
 				pgBar.Value = 0;
 			});
 
-			int i = 0;
 			FileGrid.Children.Clear();
 
 			// Each file row is 28 units high, so three files cap the grid at 84.
@@ -106,7 +105,7 @@ namespace Zenvelia.Forms
 				btRemove.BorderBrush = (SolidColorBrush)new BrushConverter().ConvertFrom("#ffffff");
 				btRemove.Background = (SolidColorBrush)new BrushConverter().ConvertFrom("#ffffff");
 				btRemove.Width = 20;
-				btRemove.Click += _btTemp_Click;
+				btRemove.Click += btRemove_Click;
 				btRemove.Name = "fileGridButton_" + j.ToString();
 
 				Label lbFile = new Label();
@@ -150,22 +149,20 @@ namespace Zenvelia.Forms
 				lbFile.SetValue(Grid.ColumnProperty, 1);
 				imageProcess.SetValue(Grid.ColumnProperty, 3);
 
-				imageFile.SetValue(Grid.RowProperty, i);
-				btRemove.SetValue(Grid.RowProperty, i);
-				lbFile.SetValue(Grid.RowProperty, i);
-				imageProcess.SetValue(Grid.RowProperty, i);
+				imageFile.SetValue(Grid.RowProperty, j);
+				btRemove.SetValue(Grid.RowProperty, j);
+				lbFile.SetValue(Grid.RowProperty, j);
+				imageProcess.SetValue(Grid.RowProperty, j);
 
 				FileGrid.Children.Add(imageFile);
 				FileGrid.Children.Add(btRemove);
 				FileGrid.Children.Add(lbFile);
 				FileGrid.Children.Add(imageProcess);
-
-				i++;
 			}
 		}
 		#endregion
 
-		#region btClose, btPassword, btEpire, btFiles, btUpload, _btTemp_click
+		#region btClose, btPassword, btExpire, btFiles, btUpload, btRemove_Click
 		private async void btUpload_Click(object sender, RoutedEventArgs e)
 		{
 			if (_no.Files.Count == 0)
@@ -209,7 +206,7 @@ namespace Zenvelia.Forms
 			StartUploading();
 		}
 
-		private void _btTemp_Click(object sender, RoutedEventArgs e)
+		private void btRemove_Click(object sender, RoutedEventArgs e)
 		{
 			// The text after '_' in the button name is the file's index in _no.Files. The grid is
 			// rebuilt right after, which renumbers the rows. For example, removing index 1 of
@@ -289,7 +286,7 @@ namespace Zenvelia.Forms
 						// Spinners are found by the name "fileGridImg_" plus the file id. The id
 						// must therefore match the file's index in _no.Files and its row in the
 						// grid.
-						System.Windows.Controls.Image imageProcess = FileGrid.Children.OfType<System.Windows.Controls.Image>().Where(x => x.Name.ToString() == "fileGridImg_" + e.CurrentFileId.ToString()).FirstOrDefault();
+						System.Windows.Controls.Image imageProcess = FileGrid.Children.OfType<System.Windows.Controls.Image>().Where(x => x.Name == "fileGridImg_" + e.CurrentFileId.ToString()).FirstOrDefault();
 
 						if (imageProcess != null)
 						{
@@ -408,7 +405,7 @@ namespace Zenvelia.Forms
 		}
 		#endregion
 
-		#region btCancel_Cick
+		#region btCancel_Click
 		private void btCancel_Click(object sender, RoutedEventArgs e)
 		{
 			IsCanceled = true;
