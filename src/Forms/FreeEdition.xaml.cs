@@ -18,16 +18,16 @@ namespace Zenvelia.Forms
             InitializeComponent();
             // ConvertFrom throws if the setting string is not a colour BrushConverter understands,
             // which aborts construction of the panel.
-            tb.Foreground = (System.Windows.Media.SolidColorBrush)new System.Windows.Media.BrushConverter().ConvertFrom(DynamicSettings.Settings.TextColor);
-            tb1.Foreground = (System.Windows.Media.SolidColorBrush)new System.Windows.Media.BrushConverter().ConvertFrom(DynamicSettings.Settings.ButtonTextColor);
-            button1.Foreground = (System.Windows.Media.SolidColorBrush)new System.Windows.Media.BrushConverter().ConvertFrom(DynamicSettings.Settings.ButtonTextColor);
-            button1.Background = (System.Windows.Media.SolidColorBrush)new System.Windows.Media.BrushConverter().ConvertFrom(DynamicSettings.Settings.ButtonColor);
-            tb.Content = Data.Language.Translations.lblFreeEdition;
-            tb1.Text = Data.Language.Translations.txtFreeEdition;
-            button1.Content = Data.Language.Translations.btFreeEditionQuote;
+            lblFreeEdition.Foreground = (System.Windows.Media.SolidColorBrush)new System.Windows.Media.BrushConverter().ConvertFrom(DynamicSettings.Settings.TextColor);
+            tbFreeEdition.Foreground = (System.Windows.Media.SolidColorBrush)new System.Windows.Media.BrushConverter().ConvertFrom(DynamicSettings.Settings.ButtonTextColor);
+            btFreeEditionQuote.Foreground = (System.Windows.Media.SolidColorBrush)new System.Windows.Media.BrushConverter().ConvertFrom(DynamicSettings.Settings.ButtonTextColor);
+            btFreeEditionQuote.Background = (System.Windows.Media.SolidColorBrush)new System.Windows.Media.BrushConverter().ConvertFrom(DynamicSettings.Settings.ButtonColor);
+            lblFreeEdition.Content = Data.Language.Translations.lblFreeEdition;
+            tbFreeEdition.Text = Data.Language.Translations.txtFreeEdition;
+            btFreeEditionQuote.Content = Data.Language.Translations.btFreeEditionQuote;
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void btFreeEditionQuote_Click(object sender, RoutedEventArgs e)
         {
             // Spaces in the subject must stay percent-encoded as %20 for the mailto URI to be
             // parsed correctly.
