@@ -179,7 +179,7 @@ namespace Zenvelia.Data
                             value = Convert.ToBoolean(item.Value[1]);
                             break;
                         case "string":
-                            value = Convert.ToString(item.Value[1]);
+                            value = item.Value[1];
                             break;
                         case "integer":
                             value = Convert.ToInt32(item.Value[1]);
@@ -227,7 +227,7 @@ namespace Zenvelia.Data
                             value = Convert.ToBoolean(item.Value[1]);
                             break;
                         case "string":
-                            value = Convert.ToString(item.Value[1]);
+                            value = item.Value[1];
                             break;
                         case "integer":
                             value = Convert.ToInt32(item.Value[1]);
@@ -258,7 +258,7 @@ namespace Zenvelia.Data
                 {
                     try
                     {
-                        var password = AES.Decrypt(Convert.ToString(userRegistry.Read(item.Key)).ToString(), Convert.ToString(userRegistry.Read("Username")));
+                        var password = AES.Decrypt(Convert.ToString(userRegistry.Read(item.Key)), Convert.ToString(userRegistry.Read("Username")));
                         resultSettings.Add(item.Key, password);
                     }
                     catch (Exception)

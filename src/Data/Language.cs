@@ -67,17 +67,16 @@ namespace Zenvelia.Data
         {
             // Duplicate keys cannot occur because the source is already a dictionary; the
             // ExpandoObject Add would throw on one otherwise.
-            IDictionary<string, object> WindowProperties = new ExpandoObject();
+            IDictionary<string, object> translations = new ExpandoObject();
 
             // Add our properties
 
             foreach (var d in data)
             {
-                object value = d.Value;
-                WindowProperties.Add(d.Key, value);
+                translations.Add(d.Key, d.Value);
             }
 
-            Translations = WindowProperties;
+            Translations = translations;
         }
     }
 

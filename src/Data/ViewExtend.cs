@@ -78,7 +78,7 @@ namespace Zenvelia.Data
                         string recentdate = DateTime.Now.ToString("yyyyMMdd");
 
                         // including the upload folder
-                        string path = string.Format("{0}{1}/", string.Format("/Outlook/Upload-Files/"), recentdate);
+                        string path = string.Format("{0}{1}/", "/Outlook/Upload-Files/", recentdate);
                         uniqueName = string.Format("{0}{1}", path, uniqueName);
 
                         _ft = new FileTransfer(string.Format("{0}/{1}{2}", DynamicSettings.Settings.Url, DynamicSettings.Settings.WebDav, uniqueName),

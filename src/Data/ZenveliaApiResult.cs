@@ -308,7 +308,7 @@ namespace Zenvelia.Data
 
                 // The fallback length of 6 applies only when no length key exists; the non-12
                 // defaults already supply "8".
-                DynamicSettings.Settings.DefaultPasswordLength = (Settings.Any(x => x.Key == "DefaultPasswordLength")) ? Settings.First(x => x.Key == "DefaultPasswordLength").Value.ToString() : "6";
+                DynamicSettings.Settings.DefaultPasswordLength = (Settings.Any(x => x.Key == "DefaultPasswordLength")) ? Settings.First(x => x.Key == "DefaultPasswordLength").Value : "6";
                 // These four lookups use First without a check, so they depend on both
                 // password-policy branches always adding these keys; a missing key throws.
                 DynamicSettings.Settings.EnforceCommonPassword = (Settings.First(x => x.Key == "EnforceCommonPassword").Value != "") ? "True" : "False";

@@ -36,11 +36,11 @@ namespace Zenvelia.Data.MimeTranslate
                 {
                     // Strips "#" comments and surrounding whitespace; each remaining line is a key
                     // followed by whitespace-separated values.
-                    string dummy = Regex.Replace(line, @"\s*#.*|^\s*|\s*$/g", "");
+                    string cleaned = Regex.Replace(line, @"\s*#.*|^\s*|\s*$/g", "");
                     Regex regex = new Regex(@"\s+");
-                    if (!string.IsNullOrEmpty(dummy))
+                    if (!string.IsNullOrEmpty(cleaned))
                     {
-                        string[] array = regex.Split(dummy);
+                        string[] array = regex.Split(cleaned);
                         // A repeated key in the translation text throws on Add.
                         NextMimes.Add(array.First(), array.Skip(1).ToList());
                     }

@@ -1,5 +1,3 @@
-using Zenvelia.Data.MimeTranslate;
-
 namespace Zenvelia.Data.MimeTranslate
 {
     /// <summary>
