@@ -137,7 +137,7 @@ namespace Zenvelia.Data
                     caseLetters = manual.Any(char.IsUpper) && manual.Any(char.IsLower);
 
                 if (reqSpecialChars && !special)
-                    special = manual.Any(char.IsSymbol) || manual.Any(char.IsSeparator) || manual.Any(char.IsPunctuation); ;
+                    special = manual.Any(char.IsSymbol) || manual.Any(char.IsSeparator) || manual.Any(char.IsPunctuation);
             }
 
             if (reqNumeric && !numeric)

@@ -109,8 +109,7 @@ namespace Zenvelia.Data
             {
                 XmlDocument doc = new XmlDocument();
                 doc.LoadXml(string.Format("{0}", response));
-                XmlNodeList nodeList;
-                nodeList = doc.SelectNodes("/ocs/data");
+                XmlNodeList nodeList = doc.SelectNodes("/ocs/data");
                 // Only the first /ocs/data node is read; its url is returned at once.
                 foreach (XmlNode node in nodeList)
                 {
